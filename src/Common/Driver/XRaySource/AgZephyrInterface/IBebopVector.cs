@@ -1,0 +1,8 @@
+using System;
+
+namespace Agilent.SA.InstInterfaces {
+    public interface IBebopVector {
+        Array InnerData { get; }
+        String VectorType { get; }
+    }
+}

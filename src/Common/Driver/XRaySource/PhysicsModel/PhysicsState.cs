@@ -1,0 +1,9 @@
+namespace Agilent.SA.InstInterfaces {
+    public enum PhysicsState {
+        PreviewSettings,
+        PreviewSettingsComplete,
+        Process,
+        Complete,
+        NewData,
+    }
+}
