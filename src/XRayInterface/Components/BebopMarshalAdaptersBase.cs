@@ -359,7 +359,7 @@ namespace Agilent.SA.InstInterfaces
 				if (vec.DataStartIndex != 0)
 				{
 					int start = is_complex ? ((vec.DataStartIndex + 1) / 2) : vec.DataStartIndex;	// start is simple-column based for ADH
-					_writer.WriteAttributeString(ATTR_START, vec.DataStartIndex.ToString());
+					_writer.WriteAttributeString(ATTR_START, start.ToString());
                     first_half_only = is_complex && ((vec.DataStartIndex % 2) != 0);
 				}
 			}
