@@ -229,6 +229,7 @@ namespace Agilent.SA.InstInterfaces
 			if (RawData1 != null) eInfo.RawData1 = (Array)RawData1.Clone();
 			if (RawData2 != null) eInfo.RawData2 = (Array)RawData2.Clone();
 			if (RawData3 != null) eInfo.RawData3 = (Array)RawData3.Clone();
+			eInfo.ID = ID;
 			return eInfo;
 		}
 	}

@@ -75,7 +75,7 @@ namespace Agilent.SA.InstInterfaces
 
         public object Clone()
         {
-            return new RecordingProperty(HostName, Recorded, UseServerSideBuffer, Saved, Dirty);
+            return new RecordingProperty(HostName, Recorded, UseServerSideBuffer, Saved, Dirty) { Description = Description };
 		}
 
 		#endregion
