@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -113,6 +114,27 @@ namespace XRayInterface.Tests
 			Assert.Equal("2", (string)complex.Attribute("start"));
 			Assert.Equal(new[] { "0,1", "2,3", "4,5" },
 				complex.Elements(Adh + "complex").Select(e => e.Element(Adh + "x").Value + "," + e.Element(Adh + "y").Value));
+		}
+
+		[Fact]
+		public void Floats_AreWrittenWithAPointUnderAnyCulture()
+		{
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+			try
+			{
+				XDocument doc = Write(new IDictionary[] { new Hashtable { { "f", 1.5f }, { "d", -2.25 } } }, new IDictionary[] { new Hashtable {
+					{ "v", new float[] { 0.5f } }, { "c", new XrayManagedVector<float[]>(new float[] { 0.5f, 1.5f }, 2, 0, "complex") } } });
+
+				Assert.Equal("1.5", Var(doc, "f").Value);
+				Assert.Equal("-2.25", Var(doc, "d").Value);
+				Assert.Equal("0.5", Var(doc, "v").Value);
+				Assert.Equal("0.51.5", Var(doc, "c").Value);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
@@ -295,7 +296,7 @@ namespace Agilent.SA.InstInterfaces
 			{
 				try
 				{
-					_writer.WriteValue(val.ToString());
+					_writer.WriteValue(Convert.ToString(val, CultureInfo.InvariantCulture));
 				}
 				catch (Exception)
 				{
@@ -377,7 +378,7 @@ namespace Agilent.SA.InstInterfaces
 			if (vec == null) return;
 
 			foreach (object val in vec)
-				_writer.WriteElementString(ELEMENT_FLOAT, val.ToString());
+				_writer.WriteElementString(ELEMENT_FLOAT, Convert.ToString(val, CultureInfo.InvariantCulture));
 		}
 
 		protected void WriteComplexVec(System.Collections.IEnumerable vec, bool needs_offset)
@@ -395,8 +396,8 @@ namespace Agilent.SA.InstInterfaces
 				else
 				{
 					_writer.WriteStartElement(ELEMENT_COMPLEX);
-					_writer.WriteElementString(ELEMENT_X, real_part.ToString());
-					_writer.WriteElementString(ELEMENT_Y, val.ToString());
+					_writer.WriteElementString(ELEMENT_X, Convert.ToString(real_part, CultureInfo.InvariantCulture));
+					_writer.WriteElementString(ELEMENT_Y, Convert.ToString(val, CultureInfo.InvariantCulture));
 					_writer.WriteEndElement();
 				}
 				real_first = !real_first;
