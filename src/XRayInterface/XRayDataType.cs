@@ -85,7 +85,7 @@ namespace Agilent.SA.InstInterfaces
             if (Data != null)
             {
                 data_type = Data.GetType().Name;
-                data_type = data_type.Remove(data_type.IndexOf("[") + 1) + ((System.Collections.ICollection)Data).Count + BRACE_TEXT;
+                data_type = data_type.Remove(data_type.IndexOf("[") + 1) + Data.Count + BRACE_TEXT;
             }
             return VectorType + DATA_TEXT + data_type + LENGTH_TEXT + Length;
 		}

@@ -69,11 +69,6 @@ namespace Agilent.SA.InstInterfaces
 			{
 				object value = GetCloneObject(o.Value);
 				if (value != null) clone[o.Key] = value;
-				if (!(o.Value is ValueType))
-				{
-					object org = original[o.Key];
-					object cop = clone[o.Key];
-				}
 			}
 			return clone;
 		}

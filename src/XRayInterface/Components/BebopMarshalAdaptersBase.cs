@@ -258,7 +258,7 @@ namespace Agilent.SA.InstInterfaces
 
 		private void WriteVars(System.Collections.IDictionary vars)
 		{
-			Type type = default(Type);
+			Type type = null;
 			string key = null;
 			WriteMethod func = null;
 			string skipWriteKey = "lteCsiZeroPowerConfigIndex";
@@ -344,7 +344,7 @@ namespace Agilent.SA.InstInterfaces
 			bool is_complex = (String.Compare(vec.Type, TYPE_COMPLEX, true) == 0);
 			_writer.WriteStartElement(is_complex ? ELEMENT_COMPLEX_VEC : ELEMENT_REAL_VEC);
 			_writer.WriteAttributeString(ATTR_ID, id);
-			int total_length = 0, data_start_index = 0;
+			int total_length = 0;
 			bool first_half_only = false;
 			IEnumerable<float> fb_data = null;
 			if (type == typeof(float[]))
@@ -448,7 +448,7 @@ namespace Agilent.SA.InstInterfaces
 				num_words = ((bo_vec.Length <= 0) ? (data.Length / code_word_len) : bo_vec.Length);
 			}
 
-			WriteBitVec((IEnumerable<bool>)bo_vec.Data, id, code_word_len, num_words);
+			WriteBitVec(bo_vec.Data, id, code_word_len, num_words);
         }
 
 		protected void WriteBitVec(IEnumerable<bool> bit_vec, string id, int codeword_len, int num_words)
