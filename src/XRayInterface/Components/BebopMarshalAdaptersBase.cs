@@ -115,11 +115,11 @@ namespace Agilent.SA.InstInterfaces
 																   { "EVDOUplink", _GEN_BATCH_FACADE_LUT } };
 		protected WriteMethod _DefaultWriteMethod = (obj, id, val) => { obj.WriteUnknownParam(id, val); };
 		protected Dictionary<Type, WriteMethod> _WriteMethodLUT =
-			new Dictionary<Type, WriteMethod>() { { typeof(string), (obj, id, val) => { obj.WriteParam("string", id, val); } },
-												  { typeof(int), (obj, id, val) => { obj.WriteParam("int", id, val); } },
-												  { typeof(float), (obj, id, val) => { obj.WriteParam("float", id, val); } },
-												  { typeof(double), (obj, id, val) => { obj.WriteParam("float", id, val); } },
-												  { typeof(bool), (obj, id, val) => { obj.WriteParam("bool", id, ((bool)val) ? "true" : "false"); } },
+			new Dictionary<Type, WriteMethod>() { { typeof(string), (obj, id, val) => { obj.WriteParam(ELEMENT_STRING, id, val); } },
+												  { typeof(int), (obj, id, val) => { obj.WriteParam(ELEMENT_INT, id, val); } },
+												  { typeof(float), (obj, id, val) => { obj.WriteParam(ELEMENT_FLOAT, id, val); } },
+												  { typeof(double), (obj, id, val) => { obj.WriteParam(ELEMENT_FLOAT, id, val); } },
+												  { typeof(bool), (obj, id, val) => { obj.WriteParam(ELEMENT_BOOL, id, ((bool)val) ? VALUE_TRUE : VALUE_FALSE); } },
 												  { typeof(float[]), (obj, id, val) => { obj.WriteSimpleVec(id, val); } },
 												  { typeof(XrayManagedVector<float[]>), (obj, id, val) => { obj.WriteXRayVec(id, val); } },
 												  { typeof(XrayManagedBitVector<bool[]>), (obj, id, val) => { obj.WriteXRayBitVec(id, val); } } };
