@@ -39,7 +39,7 @@ namespace XRayInterface.Tests
 		[Fact]
 		public void WriteSequence_WritesSetupAndExecOfEachCall()
 		{
-			string path = Path.Combine(_dir, "job.xml");
+			string path = Path.Combine(_dir, "sequence.xml");
 			using (var writer = new BebopAdhWriterForXRay(path, "T1", "bench"))
 			{
 				writer.WriteSequence("M", "F", 0,
